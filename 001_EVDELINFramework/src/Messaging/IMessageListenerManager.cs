@@ -1,0 +1,11 @@
+namespace EVDELIN.Framework.Messaging
+{
+    /// <summary>
+    /// Starts and stops message listening.
+    /// </summary>
+    public interface IMessageListenerManager
+    {
+        void Start();
+        void Stop();
+    }   
+}
