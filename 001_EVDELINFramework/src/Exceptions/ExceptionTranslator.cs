@@ -2,7 +2,6 @@ using System;
 using Spring.Data;
 using Spring.Dao;
 using Spring.Data.NHibernate;
-using Spring.Data.Common;
 
 namespace EVDELIN.Framework.Exceptions
 {
@@ -25,7 +24,7 @@ namespace EVDELIN.Framework.Exceptions
             else if (ex is NHibernate.StaleObjectStateException)
             {
                 NHibernate.StaleObjectStateException exception = ex as NHibernate.StaleObjectStateException;
-                string newMessage = string.Format("The {0} was updated by another user. (ID: {1})", exception.PersistentType, exception.Identifier);
+                string newMessage = string.Format("The {0} was updated by another user. (ID: {1})", exception.EntityName, exception.Identifier);
                 return new EVDELINException(newMessage, ex);
             }
             else if (ex is NHibernate.ObjectNotFoundException)

@@ -26,7 +26,8 @@ namespace EVDELIN.Framework.Utilities
 			{
 				UTF8Encoding encoding = new UTF8Encoding();
 				MemoryStream mStream = new MemoryStream();
-				XmlTextWriter writer = new XmlTextWriter(mStream, Encoding.UTF8);
+				// The writer takes the encoding without a byte order mark, which Trim would not remove.
+				XmlTextWriter writer = new XmlTextWriter(mStream, encoding);
 				// The serializer type may differ from the type passed in when obj is an NHibernate
 				// proxy.
 				XmlSerializer serializer = GetSerializer(obj, type);
@@ -73,7 +74,7 @@ namespace EVDELIN.Framework.Utilities
 		{
             if (obj is INHibernateProxy)
 		    {
-                LazyInitializer initializer = NHibernateProxyHelper.GetLazyInitializer((INHibernateProxy )obj);
+                ILazyInitializer initializer = ((INHibernateProxy)obj).HibernateLazyInitializer;
 		        return new XmlSerializer(initializer.PersistentClass);
 		    }
 
