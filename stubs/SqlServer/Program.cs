@@ -241,7 +241,6 @@ namespace SqlServerStandIn
             {
                 case 0x26: // INTN
                 case 0x68: // BITN
-                case 0x6D: // FLTN
                 case 0x6F: // DATETIMN
                     reader.ReadByte();
                     byte length = reader.ReadByte();
@@ -249,17 +248,11 @@ namespace SqlServerStandIn
                         return DBNull.Value;
                     if (type == 0x68)
                         return reader.ReadByte() != 0;
-                    if (type == 0x6D)
-                        return length == 4 ? reader.ReadSingle() : reader.ReadDouble();
                     if (type == 0x6F)
-                        return length == 4
-                            ? new DateTime(1900, 1, 1).AddDays(reader.ReadUInt16()).AddMinutes(reader.ReadUInt16())
-                            : new DateTime(1900, 1, 1).AddDays(reader.ReadInt32()).AddMilliseconds(Math.Round(reader.ReadUInt32() * 10 / 3.0));
+                        return new DateTime(1900, 1, 1).AddDays(reader.ReadInt32()).AddMilliseconds(Math.Round(reader.ReadUInt32() * 10 / 3.0));
                     return length == 1 ? reader.ReadByte() : length == 2 ? reader.ReadInt16() : length == 4 ? reader.ReadInt32() : reader.ReadInt64();
                 case 0xA7: // VARCHAR
-                case 0xAF: // CHAR
                 case 0xE7: // NVARCHAR
-                case 0xEF: // NCHAR
                     ushort maxLength = reader.ReadUInt16();
                     reader.ReadBytes(Collation.Length);
                     return Text(type, maxLength == 0xFFFF ? ReadPlp(reader) : ReadBytes(reader, reader.ReadUInt16(), 0xFFFF));
@@ -292,7 +285,7 @@ namespace SqlServerStandIn
         {
             if (data == null)
                 return DBNull.Value;
-            return (type == 0xE7 || type == 0xEF || type == 0x63 ? Encoding.Unicode : Ansi).GetString(data);
+            return (type == 0xE7 || type == 0x63 ? Encoding.Unicode : Ansi).GetString(data);
         }
 
         private void Execute(string sql, List<SqliteParameter> parameters, bool rpc)
