@@ -1,4 +1,5 @@
 <%@ Page Language="C#" Inherits="ReportServerStandIn.HomePage" %>
+<%-- Stand-in for the home page of Report Server and Report Manager: see HomePage.cs. --%>
 <!DOCTYPE html>
 <html>
 <head><title>Home</title></head>
