@@ -149,6 +149,9 @@ namespace Tests
 
             Assert.Throws<Exception>(() => ReflectionUtility.SetPropertyValue(order, "Quantity", "five"));
             Assert.Throws<Exception>(() => ReflectionUtility.GetPropertyValue(order, "Address.Town"));
+            // A missing first segment is not looked up again on the root object.
+            Assert.Throws<Exception>(() => ReflectionUtility.SetPropertyValue(order, "Customer.Quantity", 7));
+            Assert.Equal(5, order.Quantity);
         }
 
         [Fact]

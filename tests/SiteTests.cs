@@ -17,7 +17,7 @@ namespace Tests
         private const string Https = "https://localhost:8443";
         // The forms authentication cookie: .ASPXAUTH, or .MONOAUTH under Mono.
         private const string FormsCookie = @"Set-Cookie: \.[A-Z]+AUTH=";
-        private const string ReportServerLogin = Https + "/ReportServer/EVDELINLogin.aspx?ReturnUrl=%2fReportServer%2f";
+        private const string ReportServerLogin = Https + "/ReportServer/EVDELINLogin.aspx?ReturnUrl=";
 
         [Fact]
         public void ReportManagerLogsACertificateUserOnThroughReportServer()
@@ -55,6 +55,8 @@ namespace Tests
             string withCertificate = Submit(Certificate("john"));
             Assert.Contains("Location: /ReportServer/\r\n", withCertificate);
             Assert.Matches(FormsCookie, withCertificate);
+            // A return address off the site is not followed.
+            Assert.Contains("Location: /ReportServer/\r\n", Submit(Certificate("john"), "https%3a%2f%2fexample.org%2f"));
 
             string without = Submit("");
             Assert.DoesNotMatch(FormsCookie, without);
@@ -73,14 +75,14 @@ namespace Tests
             Assert.DoesNotMatch(FormsCookie, refused);
         }
 
-        private static string Submit(string certificate)
+        private static string Submit(string certificate, string returnUrl = "%2fReportServer%2f")
         {
-            string form = Curl(certificate + " " + ReportServerLogin);
+            string form = Curl(certificate + " " + ReportServerLogin + returnUrl);
             Assert.Contains("id=\"btnSubmit\"", form);
             string fields = "";
             foreach (Match field in Regex.Matches(form, "name=\"(__[A-Z]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
                 fields += " --data-urlencode \"" + field.Groups[1].Value + "=" + field.Groups[2].Value + "\"";
-            return Curl(certificate + fields + " --data-urlencode \"btnSubmit=Log in\" " + ReportServerLogin);
+            return Curl(certificate + fields + " --data-urlencode \"btnSubmit=Log in\" " + ReportServerLogin + returnUrl);
         }
 
         private static string LogonUser(string userName, string password)

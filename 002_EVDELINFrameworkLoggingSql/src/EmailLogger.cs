@@ -20,7 +20,11 @@ namespace EVDELIN.Framework.Logging.Sql
             email.From = new MailAddress(FromAddress);
             email.Body = message;
             email.Subject = Subject;
-            SmtpClient.Send(email);
+            // The client may be the one Mail shares, which sends one message at a time.
+            lock (SmtpClient)
+            {
+                SmtpClient.Send(email);
+            }
         }
     }
 }

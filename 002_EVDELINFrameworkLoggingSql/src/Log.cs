@@ -115,6 +115,9 @@ namespace EVDELIN.Framework.Logging.Sql
             // the shared command.
             lock (this.lockObject)
             {
+                // Set once the entry is handed to the fallback loggers, so that it reaches them once.
+                bool reported = false;
+
                 try
                 {
                     // Failures in table creation or command setup are caught by the outer handler
@@ -135,6 +138,7 @@ namespace EVDELIN.Framework.Logging.Sql
                     }
                     catch (Exception ex)
                     {
+                        reported = true;
                         LogException(ex, source, type, message, date);
                     }
                     finally
@@ -144,7 +148,7 @@ namespace EVDELIN.Framework.Logging.Sql
                         this.sqlCommand.Connection.Close();
                     }
                 }
-                catch (Exception ex)
+                catch (Exception ex) when (!reported)
                 {
                     LogException(ex, source, type, message, date);
                 }

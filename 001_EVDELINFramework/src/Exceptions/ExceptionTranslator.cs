@@ -44,7 +44,7 @@ namespace EVDELIN.Framework.Exceptions
                     return new EVDELINException("Item to delete has dependent objects.  Delete those first.",ex);
 
                 if (ex.ToString().Contains("String or binary data would be truncated"))
-                    return new EVDELINException("One or more values entered exceeds the allowed length");
+                    return new EVDELINException("One or more values entered exceeds the allowed length", ex);
 
                 return ex;
             }
@@ -61,7 +61,7 @@ namespace EVDELIN.Framework.Exceptions
                     return new EVDELINException("Item to delete has dependent objects.  Delete those first.", ex);
 
                 if (ex.ToString().Contains("String or binary data would be truncated"))
-                    return new EVDELINException("One or more values entered exceeds the allowed length");
+                    return new EVDELINException("One or more values entered exceeds the allowed length", ex);
                 
                 return ex;
             }

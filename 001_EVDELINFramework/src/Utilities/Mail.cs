@@ -13,7 +13,8 @@ namespace EVDELIN.Framework.Utilities
 
         static Mail()
         {
-            // Resolved once on first use; one client instance is shared by all senders.
+            // Resolved once on first use; one client instance is shared by all senders, which take
+            // turns on it, as it sends one message at a time.
             smtpClient = (SmtpClient)ContextRegistry.GetContext().GetObject("SmtpClient");
         }
 
@@ -21,7 +22,10 @@ namespace EVDELIN.Framework.Utilities
         {
             try
             {
-                smtpClient.Send(mailMessage);
+                lock (smtpClient)
+                {
+                    smtpClient.Send(mailMessage);
+                }
             }
             catch(Exception ex)
             {

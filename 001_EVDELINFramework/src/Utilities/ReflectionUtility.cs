@@ -24,7 +24,8 @@ namespace EVDELIN.Framework.Utilities
             // Split at the first dot only: "A.B.C" becomes "A" and "B.C", and the rest is handled
             // by the recursive call.
             string[] parts = propertyName.Split(new char[] { '.' }, 2);
-            for (int i = 0; i < parts.Length; i++)
+            // Only the first segment names a property of this object.
+            for (int i = 0; i < 1; i++)
             {
                 foreach (PropertyInfo pi in entity.GetType().GetProperties())
                 {
@@ -52,7 +53,8 @@ namespace EVDELIN.Framework.Utilities
         private static bool SetPropertyValueRecursive(object target, string propertyName, object newValue)
         {
             string[] parts = propertyName.Split(new char[] { '.' }, 2);
-            for (int i = 0; i < parts.Length; i++)
+            // Only the first segment names a property of this object.
+            for (int i = 0; i < 1; i++)
             {
                 foreach (PropertyInfo pi in target.GetType().GetProperties())
                 {

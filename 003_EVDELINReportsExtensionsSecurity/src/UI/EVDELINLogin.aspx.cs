@@ -94,9 +94,11 @@ namespace EVDELIN.Reports.Extensions.Security.UI
 
         private void RedirectAuthenticatedUser()
         {
-            if (Request.QueryString["ReturnUrl"] != null)
+            string returnUrl = Request.QueryString["ReturnUrl"];
+            // Only a path on this site is followed; any other return address goes to the home page.
+            if (returnUrl != null && returnUrl.StartsWith("/") && !returnUrl.StartsWith("//") && !returnUrl.StartsWith("/\\"))
             {
-                Response.Redirect(Request.QueryString["ReturnUrl"]);                 
+                Response.Redirect(returnUrl);                 
             }
             else
             {
