@@ -10,56 +10,56 @@ namespace EVDELIN.Framework.Utilities
         public static string ToOrdinalString(this int input)
         {
             string suffix;
-            string str = input.ToString();
-            char ch;
-            char ch2;
+            string digits = input.ToString();
+            char lastDigit;
+            char tensDigit;
             // Only the last two digits decide; a single digit gets a blank as its tens digit, so
             // it never matches '1'.
-            if (str.Length > 1)
+            if (digits.Length > 1)
             {
-                ch = str[str.Length - 1];
-                ch2 = str[str.Length - 2];
+                lastDigit = digits[digits.Length - 1];
+                tensDigit = digits[digits.Length - 2];
             }
             else
             {
-                ch = str[0];
-                ch2 = ' ';
+                lastDigit = digits[0];
+                tensDigit = ' ';
             }
-            switch (ch)
+            switch (lastDigit)
             {
                 case '1':
                     // A tens digit of 1 (11, 12, 13) always takes "th".
-                    if (ch2 == '1')
+                    if (tensDigit == '1')
                     {
                         suffix = "th";
-                        return (str + suffix);
+                        return (digits + suffix);
                     }
                     suffix = "st";
                     break;
 
                 case '2':
-                    if (ch2 == '1')
+                    if (tensDigit == '1')
                     {
                         suffix = "th";
-                        return (str + suffix);
+                        return (digits + suffix);
                     }
                     suffix = "nd";
                     break;
 
                 case '3':
-                    if (ch2 == '1')
+                    if (tensDigit == '1')
                     {
                         suffix = "th";
-                        return (str + suffix);
+                        return (digits + suffix);
                     }
                     suffix = "rd";
                     break;
 
                 default:
                     suffix = "th";
-                    return (str + suffix);
+                    return (digits + suffix);
             }
-            return (str + suffix);
+            return (digits + suffix);
         }
 
     }
